@@ -28,9 +28,7 @@ public class ControlUIPlayer : MonoBehaviour
     }
     private void Start()
     {
-        // Only the Windows player counts as desktop here, so Linux and the editor take the mobile
-        // path and skip keyboard input.
-        if(Application.platform == RuntimePlatform.WindowsPlayer)
+        if(Application.platform == RuntimePlatform.WindowsPlayer || Application.platform == RuntimePlatform.LinuxPlayer)
         {
             plataformamobil = false;
         }
