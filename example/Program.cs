@@ -132,7 +132,7 @@ public class Program
                     Engine.Frame(paso);
                     break;
                 case "escribir":
-                    GUILayout.Escribir(linea.Trim().Substring(9));
+                    GUILayout.Escribir(p[1]);
                     Engine.Frame(paso);
                     break;
                 case "eje":
@@ -152,10 +152,8 @@ public class Program
                     NetworkManager.Singleton.ConnectClient();
                     break;
                 case "choque":
-                    CocheLocal().SendMessage("OnCollisionEnter", new Collision { gameObject = GameObject.FindGameObjectWithTag(p[1]) ?? GameObject.Find(p[1]) });
-                    break;
                 case "salir":
-                    CocheLocal().SendMessage("OnCollisionExit", new Collision { gameObject = GameObject.FindGameObjectWithTag(p[1]) ?? GameObject.Find(p[1]) });
+                    CocheLocal().SendMessage(p[0] == "choque" ? "OnCollisionEnter" : "OnCollisionExit", new Collision { gameObject = GameObject.FindGameObjectWithTag(p[1]) ?? GameObject.Find(p[1]) });
                     break;
                 case "meta":
                     CocheLocal().SendMessage("OnTriggerEnter", GameObject.FindGameObjectWithTag("Meta").GetComponent<Collider>());

@@ -40,7 +40,7 @@ namespace MLAPI
             if (!IsServer)
                 return;
             ulong id = seguinteId++;
-            (ConnectionApprovalCallback ?? ((datos, cliente, aprobar) => aprobar(true, null, true, null, null)))(new byte[0], id, (crear, hash, aprobado, posicion, rotacion) =>
+            (ConnectionApprovalCallback ?? ((datos, clientId, aprobar) => aprobar(true, null, true, null, null)))(new byte[0], id, (crear, hash, aprobado, posicion, rotacion) =>
             {
                 if (!aprobado)
                     return;
