@@ -9,12 +9,12 @@ public class ControlarPlayer : NetworkBehaviour
     [SerializeField] private AudioClip[] audios;
     public NetworkVariableVector3 Position = new NetworkVariableVector3(new NetworkVariableSettings
     {
-        WritePermission = NetworkVariablePermission.ServerOnly,
+        WritePermission = NetworkVariablePermission.OwnerOnly,
         ReadPermission = NetworkVariablePermission.Everyone
     });
     public NetworkVariableVector3 Rotation = new NetworkVariableVector3(new NetworkVariableSettings
     {
-        WritePermission = NetworkVariablePermission.ServerOnly,
+        WritePermission = NetworkVariablePermission.OwnerOnly,
         ReadPermission = NetworkVariablePermission.Everyone
     });
     private Vector3 temp = Vector3.zero;
@@ -28,19 +28,18 @@ public class ControlarPlayer : NetworkBehaviour
         
 
         // Spawned prefab names containing 1, 2 or 3 pick a start slot and are renamed to "0", "1"
-        // or "2". Later checks test the renamed value, so a name of "1" from the first rename
-        // matches the second check too.
-        if(gameObject.name.IndexOf("1") >= 0)
+        // or "2". Once a slot is picked the checks are skipped, so re-running Awake keeps both.
+        if(posName == null && gameObject.name.IndexOf("1") >= 0)
         {
             posName = "PosPlayer1";
             gameObject.name = "0";
         }
-        if (gameObject.name.IndexOf("2") >= 0)
+        if (posName == null && gameObject.name.IndexOf("2") >= 0)
         {
             posName = "PosPlayer2";
             gameObject.name = "1";
         }
-        if (gameObject.name.IndexOf("3") >= 0)
+        if (posName == null && gameObject.name.IndexOf("3") >= 0)
         {
             posName = "PosPlayer3";
             gameObject.name = "2";
@@ -114,7 +113,7 @@ public class ControlarPlayer : NetworkBehaviour
             }
         }
     }
-    [ServerRpc(Delivery = RpcDelivery.Unreliable)]
+    [ServerRpc(Delivery = RpcDelivery.Reliable)]
     private void NotificarCambioVueltaServerRpc(string playername)
     {
         // The server ignores a lap report whose name differs from this object's name.
@@ -122,7 +121,7 @@ public class ControlarPlayer : NetworkBehaviour
             return;
         NotificarCambioVueltaClientRpc(gameObject.name);
     }
-    [ClientRpc(Delivery = RpcDelivery.Unreliable)]
+    [ClientRpc(Delivery = RpcDelivery.Reliable)]
     private void NotificarCambioVueltaClientRpc(string playername)
     {
         //UI

@@ -70,9 +70,12 @@ public class CreandoRedServidor : MonoBehaviour
     }
     void ApprovalCheck(byte[] arg1, ulong arg2, NetworkManager.ConnectionApprovedDelegate callback)
     {
-        // A fourth connection gets no approval callback at all.
+        // A fourth connection is refused.
         if (NetworkManager.Singleton.ConnectedClients.Values.Count >= 3)
+        {
+            callback(false, null, false, null, null);
             return;
+        }
 
         // Picks the player prefab by join order: the first client gets prefab index 0, the second
         // index 1, and so on.

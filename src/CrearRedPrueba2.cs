@@ -67,7 +67,7 @@ public class CrearRedPrueba2 : MonoBehaviour
         if (player)
         {
             Debug.Log("Actualizando posicion: " + player.name);
-            player.InicializarPosicion(Vector3.forward * NetworkManager.Singleton.ConnectedClients.Values.Count);
+            player.InicializarPosicion(Vector3.forward * (NetworkManager.Singleton.ConnectedClients.Values.Count - 1));
         }
     }
 

@@ -20,6 +20,7 @@ public class GameController : NetworkBehaviour
     [SerializeField] private Slider slider;
     [SerializeField] private Button[] botones;
     public float cuentaAtras;
+    private float cuentaAtrasInicial;
     public bool endGame;
     private static GameController _instance;
     private float cuentaAtrasMuerto;
@@ -29,6 +30,7 @@ public class GameController : NetworkBehaviour
     public bool startGame { get { return _startGame; } }
     private void Start()
     {
+        cuentaAtrasInicial = cuentaAtras;
         // On desktop players the on-screen buttons and slider are hidden, since the keyboard
         // drives the car.
         if (Application.platform == RuntimePlatform.WindowsPlayer|| Application.platform == RuntimePlatform.LinuxPlayer)
@@ -56,8 +58,9 @@ public class GameController : NetworkBehaviour
         TextCuentaAtras.enabled = true;
         endGame = true;
         cuentaAtrasMuerto = 5;
-        // The winner's lap text is set to 2, the starting lap count for the next race.
-        voltas[int.Parse(nomeGañador)].text = "2";
+        // Every lap text is set to 2, the starting lap count for the next race.
+        foreach (Text volta in voltas)
+            volta.text = "2";
     }
     public void XogadorMorto()
     {
@@ -84,6 +87,7 @@ public class GameController : NetworkBehaviour
             {
                 _startGame = false;
                 endGame = false;
+                cuentaAtras = cuentaAtrasInicial;
             }
 
             return;

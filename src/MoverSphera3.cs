@@ -17,7 +17,7 @@ public class MoverSphera3 : MonoBehaviour
         if (Input.GetMouseButton(0))
         {
             Debug.Log("Entra");
-            transform.Translate(transform.forward * 1 * Time.deltaTime);
+            transform.Translate(Vector3.forward * 1 * Time.deltaTime);
             
         }
         

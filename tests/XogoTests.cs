@@ -113,14 +113,18 @@ public class XogoTests
     public void MetaQuitaVoltasEGañaQuenChegaA0()
     {
         Program.Cargar();
-        Assert.Contains("Voltas: 1 2 2\n", Ordes("pulsar Host\nesperar 3.5\nslider 1\nmeta\nver"));
+        Assert.Contains("Voltas: 1 2 2\n", Ordes("pulsar Host\nconectar\nesperar 3.5\nslider 1\nmeta\nver"));
+        typeof(ControlarPlayer).GetMethod("NotificarCambioVueltaClientRpc", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(Coche("1").GetComponent<ControlarPlayer>(), new object[] { "1" });
         string fin = Ordes("esperar 1.1\nmeta\nslider 1\nesperar 4.5\nver");
         Assert.Contains("Conta: Xogador P0 GAÑOU!!!\nVoltas: 2 2 2\n", fin);
         Assert.True(Xogo.endGame);
         Assert.Equal(0, Controis.velocidad);
         Assert.Equal(saida1, Coche("0").position);
-        Ordes("esperar 0.6");
-        Assert.True(Xogo.startGame && !Xogo.endGame);
+        // After the race the owner of car 1 re-runs Awake each step, as its FixedUpdate does.
+        typeof(ControlarPlayer).GetMethod("Awake", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(Coche("1").GetComponent<ControlarPlayer>(), null);
+        Assert.Equal(new Vector3(4, 0, 0), Coche("1").position);
+        Assert.Contains("Conta: 2\n", Ordes("esperar 0.6\nver"));
+        Assert.False(Xogo.startGame || Xogo.endGame);
     }
 
     [Fact]
@@ -164,8 +168,8 @@ public class XogoTests
         Program.Cargar("prueba");
         string ver = Ordes("pulsar Host\nconectar\nesperar 0.02\nver");
         Assert.Contains("GUI: Num Clientes2 Transport: UNetTransport Mode: Host\n", ver);
+        Assert.Contains("Xogador Sphera(Clone): posición (0.00, 0.00, 0.00)", ver);
         Assert.Contains("Xogador Sphera(Clone): posición (0.00, 0.00, 1.00)", ver);
-        Assert.Contains("Xogador Sphera(Clone): posición (0.00, 0.00, 2.00)", ver);
         Program.Cargar("prueba");
         Assert.Contains("GUI: Num Clientes0 Transport: UNetTransport Mode: Server\n", Ordes("pulsar Server\nesperar 0.02\nver"));
     }
@@ -175,6 +179,8 @@ public class XogoTests
     {
         Program.Cargar("prueba");
         Assert.Contains("Sphera3: (0.00, 0.00, 1.00)", Ordes("raton 1\nesperar 1\nraton 0\nesperar 1\nver"));
+        GameObject.Find("Sphera3").transform.rotation = Quaternion.Euler(new Vector3(0, 90, 0));
+        Assert.Contains("Sphera3: (1.00, 0.00, 1.00)", Ordes("raton 1\nesperar 1\nver"));
     }
 
     [Fact]
