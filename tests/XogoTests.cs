@@ -19,6 +19,9 @@ public class XogoTests
     static string Ordes(string ordes) => string.Concat(ordes.Split('\n').Select(Program.Ejecutar));
     static Transform Coche(string nome) => GameObject.Find(nome).transform;
     static GameController Xogo => GameController.Instance;
+    // Calls a car's private method, as the player loop or an RPC would.
+    static void Chamar(string coche, string metodo, params object[] args) =>
+        typeof(ControlarPlayer).GetMethod(metodo, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(Coche(coche).GetComponent<ControlarPlayer>(), args);
     static ControlUIPlayer Controis => GameObject.FindGameObjectWithTag("ControlPlayer").GetComponent<ControlUIPlayer>();
 
     static void Preto(Vector3 esperado, Vector3 real)
@@ -114,14 +117,14 @@ public class XogoTests
     {
         Program.Cargar();
         Assert.Contains("Voltas: 1 2 2\n", Ordes("pulsar Host\nconectar\nesperar 3.5\nslider 1\nmeta\nver"));
-        typeof(ControlarPlayer).GetMethod("NotificarCambioVueltaClientRpc", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(Coche("1").GetComponent<ControlarPlayer>(), new object[] { "1" });
+        Chamar("1", "NotificarCambioVueltaClientRpc", "1");
         string fin = Ordes("esperar 1.1\nmeta\nslider 1\nesperar 4.5\nver");
         Assert.Contains("Conta: Xogador P0 GAÑOU!!!\nVoltas: 2 2 2\n", fin);
         Assert.True(Xogo.endGame);
         Assert.Equal(0, Controis.velocidad);
         Assert.Equal(saida1, Coche("0").position);
         // After the race the owner of car 1 re-runs Awake each step, as its FixedUpdate does.
-        typeof(ControlarPlayer).GetMethod("Awake", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(Coche("1").GetComponent<ControlarPlayer>(), null);
+        Chamar("1", "Awake");
         Assert.Equal(new Vector3(4, 0, 0), Coche("1").position);
         Assert.Contains("Conta: 2\n", Ordes("esperar 0.6\nver"));
         Assert.False(Xogo.startGame || Xogo.endGame);
@@ -196,9 +199,8 @@ public class XogoTests
     {
         Program.Cargar();
         Ordes("pulsar Host\nconectar");
-        ControlarPlayer coche = Coche("0").GetComponent<ControlarPlayer>();
-        typeof(ControlarPlayer).GetMethod("NotificarCambioVueltaServerRpc", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(coche, new object[] { "1" });
-        typeof(ControlarPlayer).GetMethod("NotificarCambioVueltaClientRpc", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(coche, new object[] { "3" });
+        Chamar("0", "NotificarCambioVueltaServerRpc", "1");
+        Chamar("0", "NotificarCambioVueltaClientRpc", "3");
         Assert.Contains("Voltas: 2 2 2\n", Ordes("ver"));
     }
 }
