@@ -11,11 +11,11 @@ public class ControlUIPlayer : MonoBehaviour
     [SerializeField] private int velRotacionDESKTOP;
     [SerializeField] private Slider slider;
     private bool _botonPulsado;
-    private int _velRotaction;
+    private int _velRotacion;
     private float _velocidad;
     public float velocidad { get { return _velocidad; } }
     public bool botonPulsado { get { return _botonPulsado; } }
-    public int velRotacion { get { return _velRotaction; } }
+    public int velRotacion { get { return _velRotacion; } }
     public void ControlSlider()
     {
         _velocidad = slider.value;
@@ -24,7 +24,7 @@ public class ControlUIPlayer : MonoBehaviour
     {
         // Zero means no turn button is held; any other value is the signed turn rate.
         _botonPulsado = valor == 0 ? false : true;
-        _velRotaction = valor;
+        _velRotacion = valor;
     }
     private void Start()
     {
@@ -65,7 +65,7 @@ public class ControlUIPlayer : MonoBehaviour
                 _botonPulsado = true;
                 // Example: Horizontal -0.5 with velRotacionDESKTOP 100 gives -50; the cast
                 // truncates toward zero.
-                _velRotaction = (int)(Input.GetAxis("Horizontal") * velRotacionDESKTOP);
+                _velRotacion = (int)(Input.GetAxis("Horizontal") * velRotacionDESKTOP);
             }
             else
             {
