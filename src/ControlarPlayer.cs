@@ -18,7 +18,7 @@ public class ControlarPlayer : NetworkBehaviour
         ReadPermission = NetworkVariablePermission.Everyone
     });
     private Vector3 temp = Vector3.zero;
-    private float meta2;
+    private float tempoDesdeMeta;
     private Rigidbody rb;
     private float rotacion;
     private ControlUIPlayer controlUIPlayer;
@@ -86,7 +86,7 @@ public class ControlarPlayer : NetworkBehaviour
             Rotation.Value = GameObject.FindGameObjectWithTag("PosicionesSaida").transform.Find(posName).rotation.eulerAngles;
             rb.rotation = GameObject.FindGameObjectWithTag("PosicionesSaida").transform.Find(posName).rotation;
             GameController.Instance.XogadorMorto();
-            meta2 = 0;
+            tempoDesdeMeta = 0;
         }
        
     }
@@ -106,10 +106,10 @@ public class ControlarPlayer : NetworkBehaviour
         {
             // A lap counts only after at least 1 second since the last lap or respawn, and only
             // while moving forward.
-            if (other.CompareTag("Meta") && meta2 >= 1f && controlUIPlayer.velocidad > 0)
+            if (other.CompareTag("Meta") && tempoDesdeMeta >= 1f && controlUIPlayer.velocidad > 0)
             {
                 NotificarCambioVueltaServerRpc(gameObject.name);
-                meta2 = 0;
+                tempoDesdeMeta = 0;
             }
         }
     }
@@ -148,7 +148,7 @@ public class ControlarPlayer : NetworkBehaviour
         if (IsClient && IsOwner && GameController.Instance.startGame && ! GameController.Instance.xogadorMorto)
         {
             
-            meta2 += Time.deltaTime;
+            tempoDesdeMeta += Time.deltaTime;
             temp = rb.transform.forward * controlUIPlayer.velocidad * Time.deltaTime;
             rb.MovePosition(rb.transform.position + temp);
 
